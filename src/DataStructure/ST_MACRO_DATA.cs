@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using EVVOTIA.Framework;
 namespace EVVOTIA.DataStructure {
   [Serializable]
   public class ST_MACRO_DATA {

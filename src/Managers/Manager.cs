@@ -162,6 +162,9 @@ namespace EVVOTIA.Managers
                     _mouseTabContainer.GetChild(1).gameObject.SetActive(true);
                 }
 
+                if (currLeftMouseState && currRightMouseState)
+                    _activeMouseIndex = 0;
+
                 if (_activeMouseIndex >= 0)
                     func_clickMouse(_activeMouseIndex);
 
@@ -938,18 +941,18 @@ namespace EVVOTIA.Managers
                     }
                 }
                 
-                // LanriLio.log 파일 크기 체크 (10MB 이상이면 백업 후 새로 생성)
-                string logFile = "LanriLio.log";
+                // HedgehogGaming.log 파일 크기 체크 (10MB 이상이면 백업 후 새로 생성)
+                string logFile = "HedgehogGaming.log";
                 if (File.Exists(logFile))
                 {
                     var fileInfo = new System.IO.FileInfo(logFile);
                     if (fileInfo.Length > 10 * 1024 * 1024) // 10MB
                     {
-                        string backupFile = $"LanriLio_{DateTime.Now:yyyyMMdd_HHmmss}.log";
+                        string backupFile = $"HedgehogGaming_{DateTime.Now:yyyyMMdd_HHmmss}.log";
                         File.Move(logFile, backupFile);
                         
                         // 5개 이상의 백업 파일이 있으면 오래된 것 삭제
-                        var backupFiles = Directory.GetFiles(".", "LanriLio_*.log")
+                        var backupFiles = Directory.GetFiles(".", "HedgehogGaming_*.log")
                             .OrderByDescending(f => f)
                             .Skip(5);
                         foreach (string old in backupFiles)
