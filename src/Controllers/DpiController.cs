@@ -333,14 +333,16 @@ namespace EVVOTIA.Controllers
         void Start()
         {
             Debug.Log("DpiController Start()");
-            // Filled once on start; a later profile change does not refresh this screen unless
-            // something else calls this.
+            // Filled on start; each enable and, while shown, each profile change refresh it too.
             func_updateDpiUI();
         }
 
         void OnEnable()
         {
             Debug.Log("DpiController OnEnable()");
+            // Shows the active profile again, once the toggles below have woken.
+            Invoke("func_updateDpiUI", 0f);
+            ProfileManager.OnChangeProfile += func_updateDpiUI;
         }
         
         /// <summary>
@@ -349,6 +351,7 @@ namespace EVVOTIA.Controllers
         /// </summary>
         void OnDisable()
         {
+            ProfileManager.OnChangeProfile -= func_updateDpiUI;
             Manager.instance.func_saveProfileToJsonFile();
         }
 

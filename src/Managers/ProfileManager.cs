@@ -768,16 +768,17 @@ namespace EVVOTIA.Managers
             OnDeleteProfile?.Invoke(_activeProfileIndex);
             Manager.activeMouseProfile.profiles.RemoveAt(_activeProfileIndex);
             func_deleteProfile(_activeProfileIndex);
+            _dropdown_profiles.captionText.text = _dropdown_profiles.options[0].text;
+            event_onChangeProfile(0);
             Manager.instance.func_saveProfileToJsonFile();
         }
 
         /// <summary>
-        /// Always removes the last option whatever idx is. The remaining texts are realigned
-        /// elsewhere, as in event_onChangeMouse.
+        /// Removes the option of profile idx, so the remaining options keep naming their profiles.
         /// </summary>
         public void func_deleteProfile(int idx)
         {
-            _dropdown_profiles.options.RemoveAt(_profileCount - 1);
+            _dropdown_profiles.options.RemoveAt(idx);
             _dropdown_profiles.value = 0;
         }
 
