@@ -35,6 +35,12 @@ public class MouseTests
         return port;
     }
 
+    static bool Listening(int port)
+    {
+        try { using var c = new TcpClient("127.0.0.1", port); return true; }
+        catch (SocketException) { return false; }
+    }
+
     [Fact]
     public void FirmwareIsDownloadedFlashedAndThenUpToDate()
     {
@@ -43,6 +49,7 @@ public class MouseTests
         { RedirectStandardOutput = true, RedirectStandardError = true });
         try
         {
+            for (int i = 0; i < 100 && !Listening(port); i++) System.Threading.Thread.Sleep(100);
             using var app = new App();
             app.Env["UNITY_HOST_MAP"] = "firmware.example=127.0.0.1:" + port;
             app.Send("wait 1", "click but_firmware_update");
