@@ -114,6 +114,15 @@ namespace EVVOTIA.Controllers
         {
             ledController = new LedController();
             _img_mouse_preview.GetComponent<Image>().material.SetFloat("_Alpha", 1f);
+            // Shows the active profile's effect again once the toggles have woken, and on each
+            // profile change while shown.
+            Invoke("func_stateLedProfileIcons", 0f);
+            ProfileManager.OnChangeProfile += func_stateLedProfileIcons;
+        }
+
+        private void OnDisable()
+        {
+            ProfileManager.OnChangeProfile -= func_stateLedProfileIcons;
         }
 
         public LedController ledController;
