@@ -22,7 +22,7 @@ public class ProfileTests
         Assert.Contains("[input \"400\"]", first);
         Assert.Contains("tog_led_static  [on]", first);
         // Switching while the DPI screen is shown refreshes it, and its next edit stays in that profile.
-        string second = app.Send("select dropdown_profiles 1", "wait 0.2", "show input_dpi3", "type input_dpi1 150");
+        string second = app.Send("click tab_dpi", "wait 0.5", "select dropdown_profiles 1", "wait 0.2", "show input_dpi3", "type input_dpi1 150");
         Assert.Contains("[input \"900\"]", second);
         var mouse = app.Profiles.testData[0];
         Assert.Equal(new uint[] { 100, 200, 400 }, new[] { mouse.profiles[0]._dpi_data.dpi0, mouse.profiles[0]._dpi_data.dpi1, mouse.profiles[0]._dpi_data.dpi2 });

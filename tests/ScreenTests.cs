@@ -35,7 +35,7 @@ public class ScreenTests
         Assert.Equal(EN_CONTROL_MODE.EN_DEADZONE_MODE, app.Left._control_data.mode);
         Assert.Equal(250, app.Left._control_data.dead_zone);
 
-        Assert.Contains("[input \"1000\"]", app.Send("type input_polling_rate 2000", "show input_polling_rate"));
+        Assert.Contains("[input \"1000\"]", app.Send("click tab_buttons", "wait 0.5", "type input_polling_rate 2000", "show input_polling_rate"));
         Assert.Contains("[slider 100]", app.Send("type input_polling_rate 50", "show slider_polling_rate"));
         app.Send("slide slider_polling_rate 500");
         Assert.Equal(500, app.Left._control_data.polling_rate);
