@@ -41,8 +41,6 @@ namespace UnityEngine.Events
             m_Calls.Add(new PersistentCall { target = target, methodName = methodName, hasArgument = true, argument = argument });
         }
 
-        public int GetPersistentEventCount() { return m_Calls.Count; }
-
         protected void InvokePersistent(object[] args)
         {
             foreach (var call in m_Calls.ToList())
@@ -74,7 +72,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction> _listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { (_listeners ??= new List<UnityAction>()).Add(call); }
-        public void RemoveListener(UnityAction call) { _listeners?.Remove(call); }
         public void RemoveAllListeners() { _listeners?.Clear(); }
         public void Invoke()
         {
@@ -88,7 +85,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { (_listeners ??= new List<UnityAction<T0>>()).Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { _listeners?.Remove(call); }
         public void RemoveAllListeners() { _listeners?.Clear(); }
         public void Invoke(T0 arg0)
         {
@@ -102,7 +98,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction<T0, T1>> _listeners = new List<UnityAction<T0, T1>>();
         public void AddListener(UnityAction<T0, T1> call) { (_listeners ??= new List<UnityAction<T0, T1>>()).Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { _listeners?.Remove(call); }
         public void RemoveAllListeners() { _listeners?.Clear(); }
         public void Invoke(T0 arg0, T1 arg1)
         {
@@ -134,7 +129,7 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : Behaviour
     {
-        public static EventSystem current { get; set; }
+        public static EventSystem current { get; private set; }
         public GameObject currentSelectedGameObject { get; private set; }
 
         public EventSystem() { current = this; }

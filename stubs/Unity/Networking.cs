@@ -23,7 +23,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
         public const string kHttpVerbGET = "GET";
@@ -34,7 +34,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler;
         public Result result { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
@@ -61,11 +60,10 @@ namespace UnityEngine.Networking
                 try
                 {
                     using var response = await _client.SendAsync(new HttpRequestMessage(new HttpMethod(method), Map(url)));
-                    responseCode = (long)response.StatusCode;
                     byte[] body = await response.Content.ReadAsByteArrayAsync();
                     downloadHandler?.Receive(body);
                     if (response.IsSuccessStatusCode) result = Result.Success;
-                    else { result = Result.ProtocolError; error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase; }
+                    else { result = Result.ProtocolError; error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase; }
                 }
                 catch (Exception e)
                 {
@@ -76,7 +74,5 @@ namespace UnityEngine.Networking
             });
             return op;
         }
-
-        public void Dispose() { }
     }
 }

@@ -56,7 +56,6 @@ namespace UnityEngine
             copy.RefreshActive();
             return (T)map[original];
         }
-        public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null); }
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
@@ -72,7 +71,6 @@ namespace UnityEngine
         internal Transform _transform;
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -84,7 +82,6 @@ namespace UnityEngine
         internal void Attach(Component c) { c._gameObject = this; _components.Add(c); }
 
         public Transform transform { get { return _transform; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return _activeSelf; } }
         public bool activeInHierarchy
         {
@@ -145,7 +142,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return _components.OfType<T>().FirstOrDefault(); }
-        public Component GetComponent(Type t) { return _components.FirstOrDefault(c => t.IsInstanceOfType(c)); }
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             foreach (var go in Subtree(includeInactive))
@@ -215,7 +211,6 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine, null); }
         public void StopCoroutine(string methodName) { Player.StopCoroutines(this, methodName); }
-        public void StopAllCoroutines() { Player.StopCoroutines(this, null); }
         public void Invoke(string methodName, float time) { Player.Invoke(this, methodName, time); }
     }
 
@@ -242,7 +237,6 @@ namespace UnityEngine
             list.Remove(this);
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
         }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)

@@ -91,7 +91,6 @@ namespace TMPro
         public class OptionData
         {
             public string text;
-            public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
         }
@@ -127,7 +126,6 @@ namespace TMPro
             foreach (var o in options) m_Options.Add(new OptionData(o));
             RefreshShownValue();
         }
-        public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
 
         public string ShowState()
         {

@@ -10,11 +10,10 @@ namespace DuloGames.UI
 {
     public class UIWindow : MonoBehaviour, IShowState
     {
-        public bool IsOpen { get; private set; }
         public void Show() { Show(false); }
-        public void Show(bool instant) { IsOpen = true; gameObject.SetActive(true); }
+        public void Show(bool instant) { gameObject.SetActive(true); }
         public void Hide() { Hide(false); }
-        public void Hide(bool instant) { IsOpen = false; gameObject.SetActive(false); }
+        public void Hide(bool instant) { gameObject.SetActive(false); }
         public string ShowState() { return "[window]"; }
     }
 }

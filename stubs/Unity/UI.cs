@@ -130,13 +130,11 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable, IShowState
     {
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
-        public ScrollEvent onValueChanged = new ScrollEvent();
         [SerializeField] float m_Value;
         public float value
         {
             get { return m_Value; }
-            set { float v = Mathf.Clamp01(value); if (v == m_Value) return; m_Value = v; onValueChanged.Invoke(v); }
+            set { m_Value = Mathf.Clamp01(value); }
         }
         public string ShowState() { return "[scroll " + m_Value.ToString("0.##", CultureInfo.InvariantCulture) + "]"; }
     }
