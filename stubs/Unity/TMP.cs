@@ -97,6 +97,8 @@ namespace TMPro
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
         public TMP_Text captionText;
+        /// <summary>When set, value -1 means nothing is chosen yet and the placeholder shows instead of a caption.</summary>
+        public Graphic placeholder;
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] int m_Value;
         public DropdownEvent onValueChanged = new DropdownEvent();
@@ -110,14 +112,16 @@ namespace TMPro
         void Set(int v, bool notify)
         {
             if (v == m_Value || m_Options.Count == 0) return;
-            m_Value = Mathf.Clamp(v, 0, m_Options.Count - 1);
+            m_Value = Mathf.Clamp(v, placeholder ? -1 : 0, m_Options.Count - 1);
             RefreshShownValue();
             if (notify) onValueChanged.Invoke(m_Value);
         }
 
         public void RefreshShownValue()
         {
-            if (captionText) captionText.text = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)].text : "";
+            int shown = Math.Min(m_Value, m_Options.Count - 1);
+            if (captionText) captionText.text = shown >= 0 ? m_Options[shown].text : "";
+            if (placeholder) placeholder.gameObject.SetActive(m_Value < 0);
         }
 
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
