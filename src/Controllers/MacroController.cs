@@ -292,32 +292,32 @@ namespace EVVOTIA.Controllers
                 return;
             }
             ST_SINGLE_MACRO_DATA step = macro.data[index];
+            bool parsed;
             if (step.type < 2)
             {
-                if (!Enum.TryParse(value, out KeyCode key) || !Enum.IsDefined(typeof(KeyCode), key))
+                parsed = Enum.TryParse(value, out KeyCode key) && Enum.IsDefined(typeof(KeyCode), key);
+                if (parsed)
                 {
-                    func_updateStepList();
-                    return;
+                    step.key_code = (int)key;
                 }
-                step.key_code = (int)key;
             }
             else
             {
-                if (!int.TryParse(value, out int number))
-                {
-                    func_updateStepList();
-                    return;
-                }
-                if (step.type == 2)
+                parsed = int.TryParse(value, out int number);
+                if (parsed && step.type == 2)
                 {
                     step.scroll_angle = number;
                 }
-                else
+                else if (parsed)
                 {
                     step.duration = number;
                 }
             }
-            Manager.instance.func_saveProfileToJsonFile();
+            if (parsed)
+            {
+                Manager.instance.func_saveProfileToJsonFile();
+            }
+            // Rebuilt either way, so a row that did not parse shows its stored value again.
             func_updateStepList();
         }
 

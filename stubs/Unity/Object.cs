@@ -24,7 +24,7 @@ namespace UnityEngine
     {
         internal bool _destroyed;
         private string _name = "";
-        internal static readonly List<Object> _all = new List<Object>();
+        internal static readonly HashSet<Object> _all = new HashSet<Object>(ReferenceEqualityComparer.Instance);
 
         public Object() { lock (_all) _all.Add(this); }
 
@@ -264,10 +264,17 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() { return _children.ToList().GetEnumerator(); }
 
-        internal virtual void CopyFrom(Transform o)
+        /// <summary>Position, scale and, for a RectTransform, its rect.</summary>
+        internal virtual void CopyLayout(Transform o)
         {
             localPosition = o.localPosition;
             localScale = o.localScale;
+        }
+
+        /// <summary>Takes o's place in the hierarchy, with its layout.</summary>
+        internal void CopyFrom(Transform o)
+        {
+            CopyLayout(o);
             _parent = o._parent;
             _children.AddRange(o._children);
             foreach (var c in _children) c._parent = this;
@@ -283,9 +290,9 @@ namespace UnityEngine
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
-        internal override void CopyFrom(Transform o)
+        internal override void CopyLayout(Transform o)
         {
-            base.CopyFrom(o);
+            base.CopyLayout(o);
             if (o is RectTransform r)
             {
                 sizeDelta = r.sizeDelta; anchoredPosition = r.anchoredPosition;
@@ -306,13 +313,7 @@ namespace UnityEngine
             map[src] = go;
             if (src.transform is RectTransform) go.AddComponent<RectTransform>();
             var t = go.transform;
-            t.localPosition = src.transform.localPosition;
-            t.localScale = src.transform.localScale;
-            if (src.transform is RectTransform sr && t is RectTransform dr)
-            {
-                dr.sizeDelta = sr.sizeDelta; dr.anchoredPosition = sr.anchoredPosition;
-                dr.anchorMin = sr.anchorMin; dr.anchorMax = sr.anchorMax; dr.pivot = sr.pivot;
-            }
+            t.CopyLayout(src.transform);
             map[src.transform] = t;
             t._parent = parent;
             if (parent != null) { parent._children.Add(t); go._prefab = parent.gameObject._prefab; }
@@ -399,7 +400,6 @@ namespace UnityEngine
                 object v = null;
                 if (t == typeof(string)) v = "";
                 else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
-                else if (typeof(Object).IsAssignableFrom(t)) v = null;
                 else if ((t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) || typeof(Events.UnityEventBase).IsAssignableFrom(t)
                     || t == typeof(AnimationCurve) || (t.IsDefined(typeof(SerializableAttribute), false) && t.IsClass))
                 {

@@ -206,6 +206,7 @@ namespace UnityEngine
                 StopCoroutines(c as MonoBehaviour, null);
             }
             else o._destroyed = true;
+            lock (Object._all) Object._all.Remove(o);
         }
 
         // ---------------------------------------------------------------- input commands
@@ -265,7 +266,7 @@ namespace UnityEngine
                         var go = Target(path);
                         var field = go == null ? null : go.GetComponent<TMP_InputField>();
                         if (field == null) { if (go != null) Out.WriteLine("no input field: " + path); break; }
-                        events = () => { Focus(field); field.text = rest; field.EndEdit(); };
+                        events = () => { EventSystem.current.SetSelectedGameObject(go); field.text = rest; field.EndEdit(); };
                     }
                     break;
                 case "select":
@@ -336,18 +337,10 @@ namespace UnityEngine
                 foreach (var h in g._components.OfType<IPointerEnterHandler>().ToList()) h.OnPointerEnter(data);
         }
 
-        static void Focus(TMP_InputField field)
-        {
-            var es = EventSystem.current;
-            if (es.currentSelectedGameObject != field.gameObject) es.SetSelectedGameObject(field.gameObject);
-        }
-
         static void Click(GameObject go, bool right)
         {
             var es = EventSystem.current;
-            var field = go.GetComponent<TMP_InputField>();
-            if (field != null && !right) Focus(field);
-            else if (!right) es.SetSelectedGameObject(go);
+            if (!right) es.SetSelectedGameObject(go);
             var data = new PointerEventData(es) { button = right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left, position = Input.mousePosition };
             for (var t = go.transform; t != null; t = t._parent)
             {

@@ -31,11 +31,10 @@ namespace UnityEngine.UI
         public Sprite sprite;
         public string ShowState()
         {
-            string mat = m_MaterialDescription();
+            string mat = material.Describe();
             string s = (sprite ? "[sprite " + sprite.name + "]" : "") + (mat.Length > 0 ? "[material " + mat + "]" : "");
             return s.Length > 0 ? s : null;
         }
-        string m_MaterialDescription() { return material.Describe(); }
     }
 
     public class Selectable : MonoBehaviour
