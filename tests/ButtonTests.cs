@@ -62,6 +62,7 @@ public class ButtonTests
         Assert.Equal(10, macro.delay_from);
         Assert.True(macro.macro_mode);
         Assert.Equal(-1, macro.macro_id);
+        Assert.True(macro.interruptible);
 
         string repeater = app.Send("click btn_Button3/toggle", "select dropdown_actions 3", "click input_key_repeater_key", "key B",
             "select dropdown_key_repeater_modifier 3", "type input_key_repeater_delay_from 30", "type input_key_repeater_delay_to 20", "show btn_Button3");
@@ -101,6 +102,26 @@ public class ButtonTests
         Assert.Contains("txt_title  \"run\"", program);
         app.Send("click but_browse_program", "/opt/other/tool");
         Assert.Equal("/opt/other/tool", Action(app, HedgeHogKeyCode.Button5));
+    }
+
+    [Fact]
+    public void ProfileShiftPairsTheTargetProfilesKeyAndAProfileSwitchKeepsItsTrigger()
+    {
+        using var app = new App();
+        app.Send("wait 1", "click but_edit_profiles");
+        app.Send(ProfileTests.Create("Game"));
+        string output = app.Send("select dropdown_profiles 0", "wait 0.3", "click but_mouse_functions", "wait 0.5",
+            "click btn_Button5/toggle", "select dropdown_actions 4", "select dropdown_modifier_type 2", "select dropdown_target_profile 2",
+            "click btn_Button3/toggle", "select dropdown_actions 4", "select dropdown_target_profile 2", "select dropdown_profile_switch_trigger 1",
+            "click btn_Button4/toggle", "select dropdown_actions 4", "select dropdown_modifier_type 3", "click btn_Button3/toggle", "show dropdown_profile_switch_trigger");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[dropdown 1 of (On Press, On Release)]", output);
+        var shift = UnityEngine.JsonUtility.FromJson<ST_ACTION_PROFILE_DATA>(Action(app, HedgeHogKeyCode.Button5));
+        var back = UnityEngine.JsonUtility.FromJson<ST_ACTION_PROFILE_DATA>(app.Profiles.testData[0].profiles[1]._key_data.Single().action_data);
+        Assert.Equal((EN_INTERNAL_MODIFIER_TYPE.EN_PROFILE_SWITCH, 2), (shift.type, shift.data));
+        Assert.Equal((EN_INTERNAL_MODIFIER_TYPE.EN_PROFILE_SHIFT, 1), (back.type, back.data));
+        var trigger = UnityEngine.JsonUtility.FromJson<ST_ACTION_PROFILE_DATA>(Action(app, HedgeHogKeyCode.Button3));
+        Assert.Equal((2, false), (trigger.data, trigger.trigger_type));
     }
 
     [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 /// <summary>Jobs 4 to 6: switch, create, rename, duplicate, delete, back up and import profiles.</summary>
 public class ProfileTests
 {
-    static string[] Create(string name)
+    internal static string[] Create(string name)
     {
         return new[] { "click but_create_profile", "type input_new_profile_name " + name, "click but_confirm_create_profile", "wait 0.3" };
     }

@@ -774,6 +774,7 @@ namespace EVVOTIA.Controllers
                     code.action_data = JsonUtility.ToJson(new ST_MACRO_OPTIONS()
                     {
                         macro_id = -1,
+                        interruptible = true,
                         macro_mode = false,
                         constant_type = false,
                         delay_type = true,
@@ -1099,6 +1100,7 @@ namespace EVVOTIA.Controllers
                                     // Target profile options start with "None" at index 0, so data
                                     // is the profile list index plus one.
                                     _dropdown_target_profile.value = action_profile_data.data;
+                                    _dropdown_profile_switch_trigger.value = action_profile_data.trigger_type ? 0 : 1;
                                     _dropdown_target_profile2.gameObject.SetActive(false);
                                     if (_txt_target_profile_label != null)
                                     {
@@ -2077,6 +2079,12 @@ namespace EVVOTIA.Controllers
 
                     if (modifierProfileIdx >= 0 && modifierProfileIdx < Manager.activeMouseProfile.profiles.Count)
                     {
+                        // A target profile with no entry for this key gets one, as in
+                        // event_onChangeActionType.
+                        if (Manager.activeMouseProfile.profiles[modifierProfileIdx].GetKeyData(MouseFunctions._selectedKey) == null)
+                        {
+                            Manager.activeMouseProfile.profiles[modifierProfileIdx]._key_data.Add(new ST_KEY_DATA() { key_code = MouseFunctions._selectedKey });
+                        }
                         ST_KEY_DATA comboKey = Manager.activeMouseProfile.profiles[modifierProfileIdx].GetKeyData(MouseFunctions._selectedKey);
                         ST_ACTION_PROFILE_DATA opt_comboKey = new ST_ACTION_PROFILE_DATA()
                         {
@@ -2150,6 +2158,7 @@ namespace EVVOTIA.Controllers
                 _modifier_mode[0].SetActive(true);
                 _dropdown_target_profile.gameObject.SetActive(true);
                 _dropdown_target_profile.value = 0;
+                _dropdown_profile_switch_trigger.value = 0;
                 _dropdown_target_profile2.gameObject.SetActive(false);
                 if (_txt_target_profile_label != null)
                 {
