@@ -16,7 +16,7 @@ public class ProfileTests
         using var app = new App();
         app.Send("wait 1", "click but_edit_profiles");
         app.Send(Create("Second"));
-        app.Send("click but_mouse_functions", "click tab_led", "wait 0.5", "click tog_led_breathing", "click tab_dpi", "wait 0.5", "type input_dpi3 900", "click tab_motion", "wait 0.5", "slide slider_deadzone 250");
+        app.Send("click but_mouse_functions", "type input_polling_rate 500", "click tab_led", "wait 0.5", "click tog_led_breathing", "click tab_dpi", "wait 0.5", "type input_dpi3 900", "click tab_motion", "wait 0.5", "slide slider_deadzone 250");
         string first = app.Send("select dropdown_profiles 0", "wait 0.5", "show slider_deadzone", "click tab_dpi", "wait 0.5", "show input_dpi3", "click tab_led", "wait 0.5", "show led_effects");
         Assert.Contains("[slider 35]", first);
         Assert.Contains("[input \"400\"]", first);
@@ -28,6 +28,8 @@ public class ProfileTests
         Assert.Equal(new uint[] { 100, 200, 400 }, new[] { mouse.profiles[0]._dpi_data.dpi0, mouse.profiles[0]._dpi_data.dpi1, mouse.profiles[0]._dpi_data.dpi2 });
         Assert.Equal(new uint[] { 150, 200, 900 }, new[] { mouse.profiles[1]._dpi_data.dpi0, mouse.profiles[1]._dpi_data.dpi1, mouse.profiles[1]._dpi_data.dpi2 });
         Assert.Equal(250, mouse.profiles[1]._control_data.dead_zone);
+        // Back on the Buttons screen after switching elsewhere, the polling rate is the active profile's.
+        Assert.Contains("[input \"1000\"]", app.Send("select dropdown_profiles 0", "wait 0.2", "click tab_buttons", "wait 0.5", "show input_polling_rate"));
     }
 
     [Fact]
@@ -68,8 +70,13 @@ public class ProfileTests
         app.Send("wait 1", "click but_edit_profiles");
         Assert.Contains("Backed up 1 profile", app.Send("click but_save_backup_of_all_profiles", backup, "show txt_content"));
         Assert.Contains("Added 1 profile.", app.Send("click but_add_profiles_from_file", backup + ".json", "show txt_content"));
-        Assert.Equal(new[] { "Profile 1", "Profile 1_1" }, app.Profiles.testData[0].profiles.Select(p => p._profile_name));
-        Assert.Contains("Deleted 2 profiles.\\nAdded 1 profiles.", app.Send("click but_replace_profiles_with_file", backup + ".json", "show txt_content"));
+        // Added while the second profile is selected: the dropdown goes to option 0 with the profile, and a rename stays in step.
+        string added = app.Send("select dropdown_profiles 1", "wait 0.3", "click but_add_profiles_from_file", backup + ".json", "show dropdown_profiles",
+            "type input_profile_name Renamed", "click but_save_profile_name", "show dropdown_profiles");
+        Assert.Contains("[dropdown 0 of (Profile 1, Profile 1_1, Profile 1_2)]", added);
+        Assert.Contains("[dropdown 0 of (Renamed, Profile 1_1, Profile 1_2)]", added);
+        Assert.Equal(new[] { "Renamed", "Profile 1_1", "Profile 1_2" }, app.Profiles.testData[0].profiles.Select(p => p._profile_name));
+        Assert.Contains("Deleted 3 profiles.\\nAdded 1 profiles.", app.Send("click but_replace_profiles_with_file", backup + ".json", "show txt_content"));
         Assert.Single(app.Profiles.testData[0].profiles);
 
         Assert.Contains("File not found.", app.Send("click but_add_profiles_from_file", Path.Combine(app.Dir, "none.json"), "show txt_content"));

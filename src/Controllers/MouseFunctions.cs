@@ -50,8 +50,8 @@ namespace EVVOTIA.Controllers {
 
         void event_onChangeProfile(){
             Debug.Log($"MouseFunctions.event_onChangeProfile() called - Active profile: {ProfileManager._activeProfile._profile_name}, Key data count: {ProfileManager._activeProfile._key_data.Count}");
-            // Filter, tint and polling rate refresh only on the button layout. Action types
-            // refresh on every highlight.
+            // Filter, tint and polling rate refresh only on the button layout, and again in
+            // func_updateLayout when it comes back. Action types refresh on every highlight.
             if(_activeLayout == UI_LAYOUT.BUTTON){
                 func_filterMouseButtons(_filterActions);
                 func_updateMouseMaterial(_activeHighlight._img_mouse);
@@ -112,6 +112,7 @@ namespace EVVOTIA.Controllers {
                 btn.event_onChangeToggle(false);
             }
             _previousButton = null;
+            if(_activeLayout == UI_LAYOUT.BUTTON)event_onChangeProfile();
         }
 
 

@@ -592,6 +592,8 @@ namespace EVVOTIA.Managers
 
             Manager.instance.func_saveProfileToJsonFile();
             // Selects index 0 even though the new profiles were appended at the end.
+            _dropdown_profiles.value = 0;
+            _dropdown_profiles.captionText.text = _dropdown_profiles.options[0].text;
             event_onChangeProfile(0);
             func_showProfileFileDialog("PROFILES ADDED", (addedCount == 1) ? "Added 1 profile." : string.Format("Added {0} profiles.", addedCount), "OK");
         }
