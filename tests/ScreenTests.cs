@@ -52,10 +52,20 @@ public class ScreenTests
         Assert.Contains("doPfu mouse=0 mode=4 param=0 file=- color=0xffffff led_program=2", app.DeviceLog);
         Assert.EndsWith("doPfu mouse=0 mode=4 param=0 file=- color=0xffffff led_program=0 brightness=0 speed=0 button=0 -> 0", app.DeviceLog.Trim());
 
-        Assert.Contains("[material _HsvBright=1 _HsvSaturation=3 _HsvShift=200]", app.Send("type input_color_hex #00FF00", "show img_color_preview"));
+        // The picked colour tints the preview, is stored as 0xRRGGBB and goes to the mouse.
+        Assert.Contains("[material _HsvBright=1 _HsvSaturation=3 _HsvShift=200]", app.Send("type input_color_hex #00FF00", "wait 0.1", "show img_color_preview"));
+        Assert.Equal(0x00FF00u, app.Left._led_data.led_color);
+        Assert.EndsWith("color=0x00ff00 led_program=0 brightness=0 speed=0 button=0 -> 0", app.DeviceLog.Trim());
         Assert.Contains("_HsvShift=200]", app.Send("type input_color_hex nonsense", "show img_color_preview"));
-        // The button screen's mouse picture takes its tint from the profile's LED colour (white).
-        Assert.Contains("[material _HsvBright=1 _HsvSaturation=2 _HsvShift=360]", app.Send("click tab_buttons", "wait 0.5", "show highlight_top/img_mouse"));
+        Assert.Equal(0x00FF00u, app.Left._led_data.led_color);
+        // The button screen's mouse picture takes its tint from the profile's LED colour.
+        Assert.Contains("[material _HsvBright=1 _HsvSaturation=3 _HsvShift=240]", app.Send("click tab_buttons", "wait 0.5", "show highlight_top/img_mouse"));
+        // A new profile keeps white; the LED screen shows each profile's colour.
+        app.Send("click but_edit_profiles");
+        app.Send(ProfileTests.Create("Second"));
+        Assert.Contains("_HsvSaturation=0 _HsvShift=320]", app.Send("click but_mouse_functions", "click tab_led", "wait 0.5", "show img_color_preview"));
+        Assert.Contains("_HsvShift=200]", app.Send("select dropdown_profiles 0", "wait 0.2", "show img_color_preview"));
+        Assert.Equal(0xFFFFFFu, app.Profiles.testData[0].profiles[1]._led_data.led_color);
     }
 
     [Fact]

@@ -15,6 +15,7 @@ namespace EVVOTIA.Controllers
         public Transform _led_profile_container;
         [Space(10)]
         public GameObject _img_mouse_preview;
+        public ColorPicker _color_picker;
         GameObject _active_profile;
         public Toggle[] _tog_led_profiles;
         public static int program_index;
@@ -85,11 +86,27 @@ namespace EVVOTIA.Controllers
         }
 
         /// <summary>
+        /// Stores the picked colour in the active profile as 0xRRGGBB, saves it and sends it to the
+        /// mouse. The profile's own colour, handed back to the picker by a refresh, is not sent again.
+        /// </summary>
+        public void event_onColorChanged(Color color)
+        {
+            Color32 rgb = color;
+            uint led_color = ((uint)rgb.r << 16) | ((uint)rgb.g << 8) | rgb.b;
+            if (ProfileManager._activeProfile._led_data.led_color == led_color) return;
+            ProfileManager._activeProfile._led_data.led_color = led_color;
+            Manager.instance.func_saveProfileToJsonFile();
+            ledController.func_updateMouseLed();
+        }
+
+        /// <summary>
         /// Switches on the toggle matching the saved effect; any other value leaves the toggles as
         /// they are.
+        /// The colour picker takes the saved colour.
         /// </summary>
         public void func_stateLedProfileIcons()
         {
+            _color_picker.color = LedController.UintToColor(ProfileManager._activeProfile._led_data.led_color);
             if (ProfileManager._activeProfile._led_data.profile == EN_LED_PROFILE.EN_LED_STATIC)
                 _tog_led_profiles[2].isOn = true;
             else if (ProfileManager._activeProfile._led_data.profile == EN_LED_PROFILE.EN_LED_BREATHING)
@@ -118,11 +135,13 @@ namespace EVVOTIA.Controllers
             // profile change while shown.
             Invoke("func_stateLedProfileIcons", 0f);
             ProfileManager.OnChangeProfile += func_stateLedProfileIcons;
+            _color_picker.onColorChanged += event_onColorChanged;
         }
 
         private void OnDisable()
         {
             ProfileManager.OnChangeProfile -= func_stateLedProfileIcons;
+            _color_picker.onColorChanged -= event_onColorChanged;
         }
 
         public LedController ledController;
