@@ -4,11 +4,13 @@ using UnityEngine;
 namespace EVVOTIA
 {
     /// <summary>
-    /// Raises OnKeyDown for every key that went down this frame, mouse buttons included.
+    /// Raises OnKeyDown for every key that went down this frame and OnKeyUp for every key that
+    /// went up, mouse buttons included.
     /// </summary>
     public class InputController : MonoBehaviour
     {
         public static Action<KeyCode> OnKeyDown;
+        public static Action<KeyCode> OnKeyUp;
 
         private static readonly KeyCode[] _keys = (KeyCode[])Enum.GetValues(typeof(KeyCode));
 
@@ -19,6 +21,10 @@ namespace EVVOTIA
                 if (key != KeyCode.None && Input.GetKeyDown(key))
                 {
                     OnKeyDown?.Invoke(key);
+                }
+                if (key != KeyCode.None && Input.GetKeyUp(key))
+                {
+                    OnKeyUp?.Invoke(key);
                 }
             }
         }

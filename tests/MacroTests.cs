@@ -13,15 +13,18 @@ public class MacroTests
         Assert.Equal(new[] { "Macro 1", "Combo", "Macro 1_2" }, app.Left._macro_data.Select(m => m.macro_name));
         Assert.Equal(new[] { 1, 2, 3 }, app.Left._macro_data.Select(m => m.macro_id));
         Assert.Contains("txt_number  \"3\"", list);
-        string after = app.Send("click macro_list/0/but_delete", "wait 0.1", "show macro_list");
-        Assert.Equal(new[] { "Combo", "Macro 1_2" }, app.Left._macro_data.Select(m => m.macro_name));
-        Assert.DoesNotContain("\"Macro 1\"", after);
+        // The deleted row destroys itself; the rows left are numbered again.
+        string after = app.Send("click macro_list/1/but_delete", "wait 0.1", "show macro_list");
+        Assert.Equal(new[] { "Macro 1", "Macro 1_2" }, app.Left._macro_data.Select(m => m.macro_name));
+        Assert.DoesNotContain("Exception", after);
+        Assert.Matches("txt_number  \"1\"\\s+txt_macro_name  \"Macro 1\"[\\s\\S]*txt_number  \"2\"\\s+txt_macro_name  \"Macro 1_2\"", after);
+        Assert.DoesNotContain("Combo", after);
         // A blank name keeps the old one.
         app.Send("type macro_list/0/input_macro_name  ");
-        Assert.Equal("Combo", app.Left._macro_data[0].macro_name);
+        Assert.Equal("Macro 1", app.Left._macro_data[0].macro_name);
 
         string inspector = app.Send("click but_mouse_functions", "click btn_Button1/toggle", "select dropdown_actions 2", "select dropdown_macro 2", "show dropdown_macro", "show btn_Button1");
-        Assert.Contains("[dropdown 2 of (None, Combo, Macro 1_2)]", inspector);
+        Assert.Contains("[dropdown 2 of (None, Macro 1, Macro 1_2)]", inspector);
         Assert.Contains("txt_title  \"Macro 1_2\"", inspector);
         Assert.Equal(3, UnityEngine.JsonUtility.FromJson<ST_MACRO_OPTIONS>(app.Left._key_data[0].action_data).macro_id);
     }
@@ -43,8 +46,10 @@ public class MacroTests
         Assert.Contains("txt_content  \"120ms\"", steps);
         Assert.Contains("txt_content  \"1°\"", steps);
         Assert.Contains("txt_number  \"4\"", steps);
-        app.Send("click macro_step_list/0/but_delete", "wait 0.1");
-        Assert.Equal(new[] { 3, 3, 2 }, app.Left._macro_data[0].data.Select(s => s.type));
+        string left = app.Send("click macro_step_list/1/but_delete", "wait 0.1", "show macro_step_list");
+        Assert.Equal(new[] { 0, 3, 2 }, app.Left._macro_data[0].data.Select(s => s.type));
+        Assert.DoesNotContain("Exception", left);
+        Assert.Matches("txt_number  \"1\"[^\"]+\"Key down\"[\\s\\S]*txt_number  \"2\"[^\"]+\"Delay\"[\\s\\S]*txt_number  \"3\"[^\"]+\"Scroll\"", left);
         Assert.Contains("txt_viewed_macro_name  \"Macro 1\"", app.Send("show txt_viewed_macro_name"));
     }
 
@@ -53,11 +58,12 @@ public class MacroTests
     {
         using var app = new App();
         app.Send("wait 1", "click but_macros", "click but_create_macro", "click macro_list/0/but_view",
-            "click tog_record", "key A", "wait 0.5", "key B", "click txt_record", "wait 0.1");
+            "click tog_record", "key A", "wait 0.5", "key B", "wait 0.1", "click txt_record", "wait 0.1");
         var data = app.Left._macro_data[0].data;
-        Assert.Equal(new[] { 0, 3, 0 }, data.Select(s => s.type));
-        Assert.Equal((int)UnityEngine.KeyCode.B, data[2].key_code);
-        Assert.InRange(data[1].duration, 500, 550);
+        // A down, delay, A up, delay, B down, delay, B up.
+        Assert.Equal(new[] { 0, 3, 1, 3, 0, 3, 1 }, data.Select(s => s.type));
+        Assert.Equal(new[] { UnityEngine.KeyCode.A, UnityEngine.KeyCode.A, UnityEngine.KeyCode.B, UnityEngine.KeyCode.B }, data.Where(s => s.type < 2).Select(s => (UnityEngine.KeyCode)s.key_code));
+        Assert.InRange(data[1].duration + data[3].duration, 500, 550);
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using EVVOTIA.DataStructure;
 using EVVOTIA.Managers;
@@ -155,8 +156,8 @@ namespace EVVOTIA.Controllers
         }
 
         /// <summary>
-        /// While on, each key pressed is recorded with the time since the one before; when turned
-        /// off, the keys become delay and keyboard steps of the viewed macro.
+        /// While on, each key pressed and released is recorded with the time since the one before;
+        /// when turned off, the keys become delay and keyboard steps of the viewed macro.
         /// </summary>
         public void event_onRecord(bool record)
         {
@@ -199,13 +200,26 @@ namespace EVVOTIA.Controllers
 
         void event_onKeyDown(KeyCode key)
         {
+            func_recordKey(0, key);
+        }
+
+        void event_onKeyUp(KeyCode key)
+        {
+            func_recordKey(1, key);
+        }
+
+        /// <summary>
+        /// Records a key going down (type 0) or up (type 1).
+        /// </summary>
+        void func_recordKey(int type, KeyCode key)
+        {
             if (!_recording || (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6))
             {
                 return;
             }
             int delay = _lastRecordTime < 0f ? 0 : Mathf.Max(0, (int)Math.Round((Time.time - _lastRecordTime) * 1000f));
             _lastRecordTime = Time.time;
-            _recordHelper.AddToTail(0, key, delay, 0);
+            _recordHelper.AddToTail(type, key, delay, 0);
         }
 
         void event_onDeleteMacro(int id)
@@ -217,7 +231,24 @@ namespace EVVOTIA.Controllers
                 func_updateStepList();
             }
             Manager.instance.func_saveProfileToJsonFile();
-            func_updateMacroList();
+            StartCoroutine(func_renumberRows());
+        }
+
+        /// <summary>
+        /// A deleted row destroys itself at the end of the frame; the rows left are numbered again
+        /// once it is gone.
+        /// </summary>
+        IEnumerator func_renumberRows()
+        {
+            yield return null;
+            foreach (MacroEntry entry in _macro_list.GetComponentsInChildren<MacroEntry>())
+            {
+                entry.event_onChangeMacroEntryOrder();
+            }
+            foreach (MacroSingleEntry entry in _macro_step_list.GetComponentsInChildren<MacroSingleEntry>())
+            {
+                entry.event_onChangeMacroSingleEntryOrder();
+            }
         }
 
         void event_onDuplicateMacro(int id)
@@ -264,7 +295,7 @@ namespace EVVOTIA.Controllers
             }
             macro.data.RemoveAt(index);
             Manager.instance.func_saveProfileToJsonFile();
-            func_updateStepList();
+            StartCoroutine(func_renumberRows());
         }
 
         void event_onDuplicateStep(int index)
@@ -334,6 +365,7 @@ namespace EVVOTIA.Controllers
             event_onChangeProfile();
             ProfileManager.OnChangeProfile += event_onChangeProfile;
             InputController.OnKeyDown += event_onKeyDown;
+            InputController.OnKeyUp += event_onKeyUp;
             MacroEntry.OnDelete += event_onDeleteMacro;
             MacroEntry.OnDuplicate += event_onDuplicateMacro;
             MacroEntry.OnView += event_onViewMacro;
@@ -347,6 +379,7 @@ namespace EVVOTIA.Controllers
         {
             ProfileManager.OnChangeProfile -= event_onChangeProfile;
             InputController.OnKeyDown -= event_onKeyDown;
+            InputController.OnKeyUp -= event_onKeyUp;
             MacroEntry.OnDelete -= event_onDeleteMacro;
             MacroEntry.OnDuplicate -= event_onDuplicateMacro;
             MacroEntry.OnView -= event_onViewMacro;

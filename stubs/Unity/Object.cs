@@ -157,12 +157,17 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject _gameObject;
-        public GameObject gameObject { get { return _gameObject; } }
-        public Transform transform { get { return _gameObject.transform; } }
+        public GameObject gameObject { get { if (_destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it."); return _gameObject; } }
+        public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class Behaviour : Component

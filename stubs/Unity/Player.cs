@@ -101,6 +101,9 @@ namespace UnityEngine
             foreach (var o in _destroyQueue.ToList()) DestroyNow(o);
             _destroyQueue.Clear();
             Input._down.Clear();
+            Input._up.Clear();
+            Input._up.UnionWith(Input._released);
+            Input._released.Clear();
         }
 
         static void Guard(Action a)
@@ -202,7 +205,7 @@ namespace UnityEngine
                 }
                 if (c is Behaviour b2 && b2._awoken) Call(b2, "OnDestroy");
                 c._destroyed = true;
-                c.gameObject._components.Remove(c);
+                c._gameObject._components.Remove(c);
                 StopCoroutines(c as MonoBehaviour, null);
             }
             else o._destroyed = true;
@@ -290,7 +293,7 @@ namespace UnityEngine
                     }
                     break;
                 case "key":
-                    if (Enum.TryParse(path, out KeyCode k)) Input._down.Add(k);
+                    if (Enum.TryParse(path, out KeyCode k)) { Input._down.Add(k); Input._released.Add(k); }
                     else Out.WriteLine("no such key: " + path);
                     break;
                 case "wait":
