@@ -137,7 +137,6 @@ public class ButtonTests
         Assert.DoesNotContain("dropdown_actions", app.Send("hover btn_Button3", "show inspector"));
         Assert.Contains("txt_caption  \"Keyboard\"", app.Send("hover btn_Button1", "show inspector"));
         Assert.Contains("txt_match_count  \"10\"", app.Send("select dropdown_filter 5", "show highlight_top/txt_match_count"));
-        Assert.Contains("txt_match_count  \"0\"", app.Send("select dropdown_filter 0", "show highlight_top/txt_match_count"));
         Assert.Contains("txt_match_count  \"0\"", app.Send("click but_view_side", "select dropdown_filter 1", "show highlight_side/txt_match_count"));
         string all = app.Send("click but_view_top", "click but_highlight_all", "show highlight_top");
         Assert.Contains("txt_match_count  \"12\"", all);

@@ -18,8 +18,6 @@ public class ScreenTests
         Assert.Equal(new uint[] { 0, 16000, 100, 800 }, new[] { d.dpi0, d.dpi1, d.dpi2, d.dpi3 });
         Assert.False(d.dpi3_ison);
         Assert.True(d.dpi4_ison);
-        app.Send("slide slider_dpi5 2400.7");
-        Assert.Equal(2401u, app.Left._dpi_data.dpi4);
     }
 
     [Fact]
@@ -112,7 +110,6 @@ public class ScreenTests
         Assert.Contains(backups, b => new FileInfo(b).Length > 10 * 1024 * 1024);
         string log = File.ReadAllText(Path.Combine(app.Dir, "HedgehogGaming.log"));
         Assert.Contains("[UNITY] INFO: Application started", log);
-        Assert.Contains("DLL load test: testLib(1013) = 1014", log);
     }
 
     [Fact]

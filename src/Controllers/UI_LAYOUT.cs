@@ -1,7 +1,8 @@
 namespace EVVOTIA.Controllers
 {
     /// <summary>
-    /// Screens of the mouse functions panel; every layout but LED and DPI uses the motion buttons.
+    /// Screens of the mouse functions panel; BUTTON uses the active highlight's buttons, MOTION the
+    /// motion buttons, and LED and DPI no buttons.
     /// </summary>
     public enum UI_LAYOUT
     {

@@ -164,9 +164,7 @@ namespace UnityEngine
     {
         readonly SortedDictionary<string, float> _values = new SortedDictionary<string, float>();
         public void SetFloat(string n, float v) { _values[n] = v; }
-        public float GetFloat(string n) { return _values.TryGetValue(n, out var v) ? v : 0f; }
         public void SetInt(string n, int v) { _values[n] = v; }
-        public int GetInt(string n) { return (int)GetFloat(n); }
         internal string Describe() { return string.Join(" ", _values.Select(p => p.Key + "=" + p.Value.ToString("0.###", CultureInfo.InvariantCulture))); }
     }
 

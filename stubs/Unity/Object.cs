@@ -175,7 +175,6 @@ namespace UnityEngine
         internal bool _enabled = true;
         internal bool _awoken, _enabledDelivered, _started;
 
-        public bool enabled { get { return _enabled; } set { if (_enabled == value) return; _enabled = value; Refresh(); } }
         public bool isActiveAndEnabled { get { return _enabled && gameObject.activeInHierarchy; } }
 
         internal void Refresh()

@@ -344,7 +344,7 @@ namespace UnityEngine
         {
             var es = EventSystem.current;
             if (!right) es.SetSelectedGameObject(go);
-            var data = new PointerEventData(es) { button = right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left, position = Input.mousePosition };
+            var data = new PointerEventData(es) { button = right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left };
             for (var t = go.transform; t != null; t = t._parent)
             {
                 var handlers = t.gameObject._components.OfType<IPointerClickHandler>().ToList();

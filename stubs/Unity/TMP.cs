@@ -69,7 +69,6 @@ namespace TMPro
         }
         internal void OnSelect() { _focused = true; onSelect.Invoke(m_Text); }
         internal void OnDeselect() { _focused = false; }
-        public void ActivateInputField() { _focused = true; }
         public void DeactivateInputField(bool clearSelection = false) { _focused = false; }
 
         /// <summary>The user finished typing: focus ends and onEndEdit carries the text.</summary>

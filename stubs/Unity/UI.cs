@@ -144,7 +144,6 @@ namespace UnityEngine.UI
     }
 
     public abstract class LayoutGroup : MonoBehaviour { }
-    public class VerticalLayoutGroup : LayoutGroup { }
 
     public static class LayoutRebuilder
     {
@@ -158,7 +157,6 @@ namespace UnityEngine.UI.Extensions
     public class UIFlippable : MonoBehaviour, IShowState
     {
         public bool horizontal;
-        public bool vertical;
-        public string ShowState() { return horizontal || vertical ? "[flipped" + (horizontal ? " horizontal" : "") + (vertical ? " vertical" : "") + "]" : null; }
+        public string ShowState() { return horizontal ? "[flipped horizontal]" : null; }
     }
 }
