@@ -37,7 +37,7 @@ namespace EVVOTIA
             {
                 return;
             }
-            color = new Color32((byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb, 255);
+            color = Controllers.LedController.UintToColor(rgb);
         }
 
         void Awake()

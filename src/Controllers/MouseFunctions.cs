@@ -325,8 +325,8 @@ namespace EVVOTIA.Controllers {
         }
 
         /// <summary>
-        /// Every handler added here is removed in OnDisable. The layout resets to BUTTON before the
-        /// profile refresh.
+        /// Every handler added here is removed in OnDisable. The layout resets to BUTTON, which also
+        /// runs the profile refresh.
         /// </summary>
         void OnEnable(){
             event_onChangeMouse(Manager.activeMouseIndex);
@@ -336,7 +336,6 @@ namespace EVVOTIA.Controllers {
             Manager.OnChangeMouse +=event_onChangeMouse;
 
             func_updateLayout((int)UI_LAYOUT.BUTTON);
-            event_onChangeProfile();
 
         }
 

@@ -85,7 +85,6 @@ namespace UnityEngine
     {
         internal static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
-        internal static readonly HashSet<KeyCode> _released = new HashSet<KeyCode>();
         public static Vector3 mousePosition;
         public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return _up.Contains(key); }

@@ -100,10 +100,9 @@ namespace UnityEngine
             }
             foreach (var o in _destroyQueue.ToList()) DestroyNow(o);
             _destroyQueue.Clear();
-            Input._down.Clear();
             Input._up.Clear();
-            Input._up.UnionWith(Input._released);
-            Input._released.Clear();
+            Input._up.UnionWith(Input._down);
+            Input._down.Clear();
         }
 
         static void Guard(Action a)
@@ -293,7 +292,7 @@ namespace UnityEngine
                     }
                     break;
                 case "key":
-                    if (Enum.TryParse(path, out KeyCode k)) { Input._down.Add(k); Input._released.Add(k); }
+                    if (Enum.TryParse(path, out KeyCode k)) Input._down.Add(k);
                     else Out.WriteLine("no such key: " + path);
                     break;
                 case "wait":
