@@ -125,6 +125,30 @@ public class ButtonTests
     }
 
     [Fact]
+    public void SwitchingProfilesWithAFixedKeyKeepsThatProfilesModifiers()
+    {
+        using var app = new App();
+        app.Send("wait 1", "click tab_motion", "wait 0.5", "click tog_motion_mode",
+            "click btn_JoystickUp/toggle", "select dropdown_actions 0", "select dropdown_mouse_actions 1", "select dropdown_mouse_modifier 2",
+            "click btn_JoystickDown/toggle", "select dropdown_actions 1", "select dropdown_keyboard_modifier 1", "select dropdown_keyboard_keys 2",
+            "click btn_JoystickRight/toggle", "select dropdown_actions 4", "select dropdown_modifier_type 3", "select dropdown_target_profile 1", "select dropdown_target_profile2 1",
+            "click btn_JoystickRight/toggle", "hover tab_buttons", "click but_edit_profiles");
+        app.Send(ProfileTests.Create("Second"));
+        // The second profile's keys leave other values in the inspector; each is fixed while switching back.
+        string modifier = app.Send("click but_mouse_functions", "click tab_motion", "wait 0.5", "click tog_motion_mode",
+            "click btn_JoystickUp/toggle", "select dropdown_actions 0", "select dropdown_mouse_actions 0",
+            "click btn_JoystickDown/toggle", "select dropdown_actions 1", "select dropdown_keyboard_keys 3",
+            "click btn_JoystickRight/toggle", "select dropdown_actions 4", "select dropdown_modifier_type 1", "select dropdown_profiles 0", "wait 0.3", "show part_modifier");
+        Assert.Contains("mode_profile", modifier);
+        app.Send("click btn_JoystickRight/toggle", "hover tab_buttons", "select dropdown_profiles 1", "wait 0.3", "click btn_JoystickDown/toggle", "select dropdown_profiles 0", "wait 0.3");
+        app.Send("click btn_JoystickDown/toggle", "hover tab_buttons", "select dropdown_profiles 1", "wait 0.3", "click btn_JoystickUp/toggle", "select dropdown_profiles 0", "wait 0.3");
+        Assert.Equal("LeftShift+Right Click", Action(app, HedgeHogKeyCode.JoystickUp));
+        Assert.Equal("LeftControl+B", Action(app, HedgeHogKeyCode.JoystickDown));
+        var advanced = UnityEngine.JsonUtility.FromJson<ST_ACTION_PROFILE_DATA>(Action(app, HedgeHogKeyCode.JoystickRight));
+        Assert.Equal((EN_INTERNAL_MODIFIER_TYPE.EN_ADVANCED_PROFILE_SWITCHING, 1, 1), (advanced.type, advanced.data, advanced.data2));
+    }
+
+    [Fact]
     public void TheFilterShowsMatchingButtonsAndCountsThem()
     {
         using var app = new App();

@@ -17,8 +17,9 @@ public class ProfileTests
         app.Send("wait 1", "click but_edit_profiles");
         app.Send(Create("Second"));
         app.Send("click but_mouse_functions", "type input_polling_rate 500", "click tab_led", "wait 0.5", "click tog_led_breathing", "click tab_dpi", "wait 0.5", "type input_dpi3 900", "click tab_motion", "wait 0.5", "slide slider_deadzone 250");
-        string first = app.Send("select dropdown_profiles 0", "wait 0.5", "show slider_deadzone", "click tab_dpi", "wait 0.5", "show input_dpi3", "click tab_led", "wait 0.5", "show led_effects");
+        string first = app.Send("select dropdown_profiles 0", "wait 0.5", "show slider_deadzone", "show img_deadzone_area", "click tab_dpi", "wait 0.5", "show input_dpi3", "click tab_led", "wait 0.5", "show led_effects");
         Assert.Contains("[slider 35]", first);
+        Assert.Contains("img_deadzone_area  [scale (0.44, 0.44, 0.44)]", first);
         Assert.Contains("[input \"400\"]", first);
         Assert.Contains("tog_led_static  [on]", first);
         // Switching while the DPI screen is shown refreshes it, and its next edit stays in that profile.

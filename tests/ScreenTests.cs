@@ -11,11 +11,12 @@ public class ScreenTests
     public void DpiLevelsAreClampedAndStored()
     {
         using var app = new App();
-        string dpi = app.Send("wait 1", "click tab_dpi", "wait 0.5", "type input_dpi2 20000", "type input_dpi3 50", "type input_dpi1 abc", "click tog_dpi4", "show dpi_level_2", "show dpi_level_3");
+        string dpi = app.Send("wait 1", "click tab_dpi", "wait 0.5", "type input_dpi2 20000", "type input_dpi3 50", "type input_dpi1 abc", "click tog_dpi4", "show dpi_level_1", "show dpi_level_2", "show dpi_level_3");
         Assert.Contains("slider_dpi2  [slider 16000]", dpi);
         Assert.Contains("input_dpi3  [input \"100\"]", dpi);
+        Assert.Contains("input_dpi1  [input \"100\"]", dpi);
         var d = app.Left._dpi_data;
-        Assert.Equal(new uint[] { 0, 16000, 100, 800 }, new[] { d.dpi0, d.dpi1, d.dpi2, d.dpi3 });
+        Assert.Equal(new uint[] { 100, 16000, 100, 800 }, new[] { d.dpi0, d.dpi1, d.dpi2, d.dpi3 });
         Assert.False(d.dpi3_ison);
         Assert.True(d.dpi4_ison);
     }

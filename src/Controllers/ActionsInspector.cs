@@ -1202,11 +1202,11 @@ namespace EVVOTIA.Controllers
                 return;
             }
 
-            _dropdown_target_profile.options[ProfileManager.activeProfileIndex] = new TMP_Dropdown.OptionData()
+            _dropdown_target_profile.options[ProfileManager.activeProfileIndex + 1] = new TMP_Dropdown.OptionData()
             {
                 text = ProfileManager._activeProfile._profile_name
             };
-            _dropdown_target_profile2.options[ProfileManager.activeProfileIndex] = new TMP_Dropdown.OptionData()
+            _dropdown_target_profile2.options[ProfileManager.activeProfileIndex + 1] = new TMP_Dropdown.OptionData()
             {
                 text = ProfileManager._activeProfile._profile_name
             };
@@ -1277,36 +1277,36 @@ namespace EVVOTIA.Controllers
                             string modifierToken;
                             string actionToken;
                             func_parseKeyboardCombo(code.action_data, out modifierToken, out actionToken);
-                            // This path sets `.value`, which fires the dropdown listeners, unlike
-                            // the SetValueWithoutNotify calls in func_updateInspector.
+                            // As in func_updateInspector, the action is shown without notify, so
+                            // its handler does not save it with the previous key's modifier.
                             switch (actionToken)
                             {
                                 case "Left Click":
-                                    _dropdown_mouse_actions.value = 0;
+                                    _dropdown_mouse_actions.SetValueWithoutNotify(0);
                                     break;
                                 case "Right Click":
-                                    _dropdown_mouse_actions.value = 1;
+                                    _dropdown_mouse_actions.SetValueWithoutNotify(1);
                                     break;
                                 case "Left Double Click":
-                                    _dropdown_mouse_actions.value = 2;
+                                    _dropdown_mouse_actions.SetValueWithoutNotify(2);
                                     break;
                                 case "Scroll Click":
-                                    _dropdown_mouse_actions.value = 3;
+                                    _dropdown_mouse_actions.SetValueWithoutNotify(3);
                                     break;
                                 case "Scroll Up":
-                                    _dropdown_mouse_actions.value = 4;
+                                    _dropdown_mouse_actions.SetValueWithoutNotify(4);
                                     break;
                                 case "Scroll Down":
-                                    _dropdown_mouse_actions.value = 5;
+                                    _dropdown_mouse_actions.SetValueWithoutNotify(5);
                                     break;
                                 case "Mouse Button 4":
-                                    _dropdown_mouse_actions.value = 6;
+                                    _dropdown_mouse_actions.SetValueWithoutNotify(6);
                                     break;
                                 case "Mouse Button 5":
-                                    _dropdown_mouse_actions.value = 7;
+                                    _dropdown_mouse_actions.SetValueWithoutNotify(7);
                                     break;
                                 case "DPI Cycle":
-                                    _dropdown_mouse_actions.value = 8;
+                                    _dropdown_mouse_actions.SetValueWithoutNotify(8);
                                     break;
                             }
 
@@ -1333,12 +1333,12 @@ namespace EVVOTIA.Controllers
                             string modifierToken;
                             string keyToken;
                             func_parseKeyboardCombo(code.action_data, out modifierToken, out keyToken);
-                            _input_keyboard_key.text = keyToken;
+                            _input_keyboard_key.SetTextWithoutNotify(keyToken);
                             for (int i = 0; i < _dropdown_keyboard_keys.options.Count; ++i)
                             {
                                 if (_dropdown_keyboard_keys.options[i].text == keyToken)
                                 {
-                                    _dropdown_keyboard_keys.value = i;
+                                    _dropdown_keyboard_keys.SetValueWithoutNotify(i);
                                     break;
                                 }
                             }
@@ -1351,7 +1351,7 @@ namespace EVVOTIA.Controllers
                         break;
                         case EN_ACTION_TYPE.EN_MACRO:
                             {
-                                ST_MACRO_OPTIONS opt = JsonUtility.FromJson<ST_MACRO_OPTIONS>(code.action_data);
+                                ST_MACRO_OPTIONS opt = code.action_data == "None" ? null : JsonUtility.FromJson<ST_MACRO_OPTIONS>(code.action_data);
                                 // Data that is "None" or unreadable shows the macro defaults
                                 // without writing anything back.
                                 if (code.action_data == "None" || opt == null)
@@ -1504,7 +1504,11 @@ namespace EVVOTIA.Controllers
                                 ST_ACTION_PROFILE_DATA action_profile_data = JsonUtility.FromJson<ST_ACTION_PROFILE_DATA>(code.action_data);
                                 if (action_profile_data != null)
                                 {
-                                    _dropdown_modifier_type.value = (int)action_profile_data.type;
+                                    // Shown without notify, with its panel: the type handler would reset the
+                                    // stored data to that type's defaults.
+                                    _dropdown_modifier_type.SetValueWithoutNotify((int)action_profile_data.type);
+                                    _modifier_mode[0].SetActive(action_profile_data.type != EN_INTERNAL_MODIFIER_TYPE.EN_MOTION_CONTROLLER_FREE_FORM);
+                                    _modifier_mode[1].SetActive(action_profile_data.type == EN_INTERNAL_MODIFIER_TYPE.EN_MOTION_CONTROLLER_FREE_FORM);
 
                                     // Only the profile-switch and free-form types are restored
                                     // here. Other types keep whatever the target dropdowns last
@@ -1723,7 +1727,7 @@ namespace EVVOTIA.Controllers
             if (MouseFunctions._selectedKey != HedgeHogKeyCode.None)
             {
                 ST_KEY_DATA code = ProfileManager._activeProfile.GetKeyData(MouseFunctions._selectedKey);
-                if (code.action_type == EN_ACTION_TYPE.EN_MACRO)
+                if (code != null && code.action_type == EN_ACTION_TYPE.EN_MACRO)
                 {
                     func_updateInspector(code);
                     MouseFunctions._selectedButton.func_updateActionType();
@@ -1896,7 +1900,10 @@ namespace EVVOTIA.Controllers
             {
                 return;
             }
-            opt.delay_to = opt.delay_from;
+            if (isFixed)
+            {
+                opt.delay_to = opt.delay_from;
+            }
             opt.delay_type = isFixed;
             code.action_data = JsonUtility.ToJson(opt);
             Manager.instance.func_saveProfileToJsonFile();

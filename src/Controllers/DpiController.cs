@@ -108,20 +108,21 @@ namespace EVVOTIA.Controllers
 
 
 
-        /// <summary>
-        /// Slot 0 is clamped only from above; unlike slots 1 to 5 it has no lower limit of 100, so
-        /// 0 or any small value is kept.
-        /// </summary>
         public void func_onDpi0InputChange()
         {
             uint v = 0;
-            // On text that does not parse, TryParse leaves v at 0, so an empty or non-numeric
-            // field stores 0 for this slot.
+            // On text that does not parse, TryParse leaves v at 0, which the lower bound below
+            // then raises to 100.
             uint.TryParse(_input_dpi0.text, out v);
             if (v > 16000)
             {
                 _input_dpi0.text = "16000";
                 v = 16000;
+            }
+            else if (v < 100)
+            {
+                _input_dpi0.text = "100";
+                v = 100;
             }
 
             // Setting the slider value can raise its change event, which runs the slider handler

@@ -59,6 +59,8 @@ namespace EVVOTIA.Controllers {
                 _tog_motion_mode.turnOff();
             }
             _slider_deadzone.value = data.dead_zone;
+            // The slider handler returns early while initializing, so the area is scaled here.
+            _img_deadzone_area.transform.localScale = Vector3.one * (.4f + .6f*data.dead_zone/500f);
             _txt_deadzone_value.text = _slider_deadzone.value.ToString();
             foreach(HedgeHogButton button in _buttons){
                 // Toggle on means analog mode, so the buttons and the target show only when it is

@@ -370,10 +370,14 @@ namespace EVVOTIA.Controllers {
                                 _previousButton = _selectedButton;
                                 _selectedButton = button;
 
-                                // Only active buttons update the inspector. Both toggles still
+                                // Only active buttons update the inspector; an inactive one is
+                                // still the selected key, with the inspector cleared. Both toggles
                                 // switch.
                                 if(_selectedButton.isActive){
                                     func_showHedgeHogButton(button._code);
+                                }else{
+                                    _selectedKey = button._code;
+                                    _inspector.func_updateInspector(new ST_KEY_DATA{action_type = EN_ACTION_TYPE.EN_NONE});
                                 }
                                 _previousButton.event_onChangeToggle(false);
                                 _selectedButton.event_onChangeToggle(true);

@@ -16,6 +16,7 @@ namespace EVVOTIA.Controllers
 
 
         private float _lastScale;
+        private Vector2 _lastSize;
 
         private void Update()
         {
@@ -24,12 +25,13 @@ namespace EVVOTIA.Controllers
 
             // 캔버스 스케일이 변경되었는지 확인
             float currentScale = _canvas.localScale.x;
-            // Recomputes only when the canvas x scale changes.
-            if (currentScale == _lastScale)
+            // Recomputes only when the canvas x scale or its size changes.
+            if (currentScale == _lastScale && _canvas.sizeDelta == _lastSize)
                 return; // 변경이 없으면 아무것도 하지 않음
 
             // 변경된 스케일을 저장
             _lastScale = currentScale;
+            _lastSize = _canvas.sizeDelta;
 
             // 기본 해상도 대비 현재 화면 비율 계산
             _target.localScale = Vector3.one * 
