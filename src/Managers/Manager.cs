@@ -260,6 +260,12 @@ namespace EVVOTIA.Managers
                 {
                     ret = await hedgehogDevice.doPfuAsync(type, 0, 0, null, 0, 0, 0, 0, 0);
                 }
+                else
+                {
+                    // A device busy with another call says nothing of the mouse: its state stays.
+                    _isHedgehogBusy = false;
+                    return;
+                }
             }
             catch (Exception e)
             {
@@ -703,6 +709,8 @@ namespace EVVOTIA.Managers
             }
 
             _isHedgehogBusy = false;
+            uwrFirmwareFile.Dispose();
+            uwrUpdateInfo.Dispose();
 
             // Clean up firmware files after update attempt
             File.Delete(firmwareSavePath);

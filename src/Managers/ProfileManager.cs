@@ -289,7 +289,7 @@ namespace EVVOTIA.Managers
         /// </summary>
         private bool func_tryInitProfileFileDialog()
         {
-            if(_dlg_profileFileDialog != null && _txt_profileFileDialogContent != null && _but_profileFileDialogAction != null)
+            if(_dlg_profileFileDialog != null && _txt_profileFileDialogTitle != null && _txt_profileFileDialogContent != null && _but_profileFileDialogAction != null && _txt_profileFileDialogAction != null)
                 return true;
 
             GameObject uiProfileFileDialog = func_findSceneGameObject(PROFILE_ACTION_DIALOG_NAME);

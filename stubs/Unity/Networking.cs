@@ -23,7 +23,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
         public const string kHttpVerbGET = "GET";
@@ -36,6 +36,8 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
+        // The shared HttpClient is kept; a request holds nothing else to release.
+        public void Dispose() { }
 
         /// <summary>The URL after UNITY_HOST_MAP: a mapped host is reached over http at the given address.</summary>
         internal static string Map(string url)
