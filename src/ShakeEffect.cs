@@ -15,6 +15,8 @@ namespace EVVOTIA
 
         public float _delay;
         public bool _autoStart;
+        private Vector3 _initPos;
+        private bool _shaking = false;
         public void func_shakeEffect()
         {
             StartCoroutine(routine_shakeEffect());
@@ -26,6 +28,8 @@ namespace EVVOTIA
             // The start position is captured after the delay; overlapping calls each capture a
             // shaken position, so the object can end up displaced.
             Vector3 initPos = transform.localPosition;
+            _initPos = initPos;
+            _shaking = true;
             while (time <= _duration)
             {
                 transform.localPosition = initPos + new Vector3(Random.Range(-_shakeAmountX, _shakeAmountX), Random.Range(-_shakeAmountY, _shakeAmountY), 0f);
@@ -35,6 +39,7 @@ namespace EVVOTIA
                 yield return new WaitForFixedUpdate();
             }
             transform.localPosition = initPos;
+            _shaking = false;
         }
 
         private void OnEnable()
@@ -42,6 +47,16 @@ namespace EVVOTIA
             if (_autoStart)
             {
                 func_shakeEffect();
+            }
+        }
+
+        private void OnDisable()
+        {
+            // Disabling stops a shake under way, so the position it started from comes back.
+            if (_shaking)
+            {
+                transform.localPosition = _initPos;
+                _shaking = false;
             }
         }
 

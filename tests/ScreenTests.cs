@@ -131,8 +131,10 @@ public class ScreenTests
         Assert.Contains("txt_create_profile_error  [pos", shaking);
         Assert.DoesNotContain("[pos", app.Send("wait 1.5", "show txt_create_profile_error"));
 
-        // Layout tabs slide one screen out and the next in; the macro play-mode switch plays its states.
-        Assert.DoesNotContain("screen_buttons", app.Send("click but_mouse_functions", "click tab_led", "wait 0.5", "show screens"));
+        // Layout tabs slide one screen out and the next in, also after a slide was cut short by hiding the screens;
+        // the macro play-mode switch plays its states.
+        Assert.DoesNotContain("screen_buttons", app.Send("click but_mouse_functions", "click tab_motion", "click but_edit_profiles", "click but_mouse_functions",
+            "click tab_led", "wait 0.5", "show screens"));
         string macro = app.Send("click tab_buttons", "wait 0.5", "click btn_Button1/toggle", "select dropdown_actions 2", "click tog_macro_mode", "show tog_macro_mode");
         Assert.Contains("tog_macro_mode  [anim Switch On]", macro);
         Assert.Contains("txt_on  \"Repeat Constantly\"", macro);

@@ -23,15 +23,14 @@ namespace EVVOTIA.UI
 
         public void func_showEffect()
         {
-            // The coroutine is started from an IEnumerator, not by name, so stopping it by string
-            // name does not cancel a run already going; overlapping runs both write every step.
+            // Started by name, so stopping it by that name cancels a run already going.
             StopCoroutine("routine_showEffect");
-            StartCoroutine(routine_showEffect(true));
+            StartCoroutine("routine_showEffect", true);
         }
         public void func_hideEffect()
         {
             StopCoroutine("routine_showEffect");
-            StartCoroutine(routine_showEffect(false));
+            StartCoroutine("routine_showEffect", false);
         }
         IEnumerator routine_showEffect(bool bShow)
         {
@@ -87,8 +86,7 @@ namespace EVVOTIA.UI
         public void func_showObject(bool show)
         {
             StopCoroutine("routine_showEffect");
-            // Shows or hides at once, but the same stop-by-name issue applies, so a running effect
-            // may overwrite it.
+            // Shows or hides at once; a running effect was stopped above.
             float trueAlpha = show ? 1f : 0f;
             foreach (var item in _animObjects)
             {

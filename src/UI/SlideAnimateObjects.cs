@@ -160,6 +160,12 @@ namespace EVVOTIA.UI
             }
         }
 
+        private void OnDisable()
+        {
+            // Disabling stops the running transition, so the next request is taken.
+            _working = false;
+        }
+
         // Update is called once per frame
         void Update()
         {

@@ -42,9 +42,8 @@ namespace EVVOTIA.UI
         public void func_changeSecondSprite(Sprite sp)
         {
             _sprites[1] = sp;
-            // Shown at once only for type exactly 1, though index 1 is used for every type other
-            // than 0.
-            if (Manager.activeMouseProfile.type == 1)
+            // Shown at once for every type other than 0, which all use index 1.
+            if (Manager.activeMouseProfile.type != 0)
             {
                 _image.sprite = sp;
             }

@@ -214,6 +214,11 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine, null); }
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            MethodInfo m = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            return Player.StartCoroutine(this, (IEnumerator)m.Invoke(this, new[] { value }), methodName);
+        }
         public void StopCoroutine(string methodName) { Player.StopCoroutines(this, methodName); }
         public void Invoke(string methodName, float time) { Player.Invoke(this, methodName, time); }
     }
