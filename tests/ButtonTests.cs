@@ -122,6 +122,11 @@ public class ButtonTests
         Assert.Equal((EN_INTERNAL_MODIFIER_TYPE.EN_PROFILE_SHIFT, 1), (back.type, back.data));
         var trigger = UnityEngine.JsonUtility.FromJson<ST_ACTION_PROFILE_DATA>(Action(app, HedgeHogKeyCode.Button3));
         Assert.Equal((2, false), (trigger.data, trigger.trigger_type));
+
+        // Moving the fixed selection onto the paired key in the target profile shows it and leaves the pair as it is.
+        app.Send("click btn_Button3/toggle", "hover tab_buttons", "select dropdown_profiles 1", "wait 0.3", "click btn_Button3/toggle", "select dropdown_actions 4", "click btn_Button5/toggle");
+        back = UnityEngine.JsonUtility.FromJson<ST_ACTION_PROFILE_DATA>(app.Profiles.testData[0].profiles[1]._key_data.First(k => k.key_code == HedgeHogKeyCode.Button5).action_data);
+        Assert.Equal((EN_INTERNAL_MODIFIER_TYPE.EN_PROFILE_SHIFT, 1), (back.type, back.data));
     }
 
     [Fact]

@@ -2064,7 +2064,7 @@ namespace EVVOTIA.Controllers
         /// </summary>
         public void event_onChangeProfileSwitch(int newProfileIdx)
         {
-            if (!MouseFunctions._fixedKey)
+            if (!MouseFunctions._fixedKey || MouseFunctions._lock)
             {
                 return;
             }
@@ -2146,7 +2146,7 @@ namespace EVVOTIA.Controllers
         /// </summary>
         public void event_onChangeModifierType(int idx)
         {
-            if (!MouseFunctions._fixedKey)
+            if (!MouseFunctions._fixedKey || MouseFunctions._lock)
             {
                 return;
             }
