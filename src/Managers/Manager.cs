@@ -191,16 +191,19 @@ namespace EVVOTIA.Managers
                 currLeftMouseState = true;
             }
 
+            // The poll writes the states from another thread, so this pass reads them once.
+            bool currLeft = currLeftMouseState, currRight = currRightMouseState;
+
             //#### Refresh the mouse status by using the event
-            if (currLeftMouseState != leftMouseState || currRightMouseState != rightMouseState)
+            if (currLeft != leftMouseState || currRight != rightMouseState)
             {
-                if (!currLeftMouseState && !currRightMouseState)
+                if (!currLeft && !currRight)
                 {
                     OnNoMouseDetected.Invoke();
                 }
                 else
                 {
-                    if (!currLeftMouseState)
+                    if (!currLeft)
                     {
                         _mouseTabContainer.GetChild(0).gameObject.SetActive(false);
                     }
@@ -210,7 +213,7 @@ namespace EVVOTIA.Managers
                         _mouseTabContainer.GetChild(0).gameObject.SetActive(true);
                     }
 
-                    if (!currRightMouseState)
+                    if (!currRight)
                     {
                         _mouseTabContainer.GetChild(1).gameObject.SetActive(false);
                     }
@@ -220,7 +223,7 @@ namespace EVVOTIA.Managers
                         _mouseTabContainer.GetChild(1).gameObject.SetActive(true);
                     }
 
-                    if (currLeftMouseState && currRightMouseState)
+                    if (currLeft && currRight)
                     {
                         _activeMouseIndex = 0;
                     }
@@ -231,8 +234,8 @@ namespace EVVOTIA.Managers
                     OnMouseDetected.Invoke();
                 }
 
-                leftMouseState = currLeftMouseState;
-                rightMouseState = currRightMouseState;
+                leftMouseState = currLeft;
+                rightMouseState = currRight;
             }
         }
 
