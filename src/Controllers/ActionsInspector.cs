@@ -1354,7 +1354,7 @@ namespace EVVOTIA.Controllers
                                 ST_MACRO_OPTIONS opt = code.action_data == "None" ? null : JsonUtility.FromJson<ST_MACRO_OPTIONS>(code.action_data);
                                 // Data that is "None" or unreadable shows the macro defaults
                                 // without writing anything back.
-                                if (code.action_data == "None" || opt == null)
+                                if (opt == null)
                                 {
                                     _dropdown_macro.value = 0;
                                     _tog_macro_mode.gameObject.SetActive(true);
