@@ -1,3 +1,4 @@
+using EVVOTIA.DataStructure;
 using EVVOTIA.Managers;
 using EVVOTIA.UI;
 using UnityEngine;
@@ -51,10 +52,10 @@ namespace EVVOTIA.Controllers
         private void func_updateButtons() {
             int profiles = Manager.activeMouseProfile.profiles.Count;
             // At least one profile must remain, so delete is hidden when only one exists.
-            _but_deleteProfile.SetActive(profiles > 1);
+            _but_deleteProfile.SetActive(profiles > HedgeHogConst.MIN_PROFILE_COUNT);
             // Twelve is the profile limit; at twelve, create and duplicate are hidden.
-            _but_createProfile.SetActive(profiles < 12);
-            _but_duplicateProfile.SetActive(profiles < 12);
+            _but_createProfile.SetActive(profiles < HedgeHogConst.MAX_PROFILE_COUNT);
+            _but_duplicateProfile.SetActive(profiles < HedgeHogConst.MAX_PROFILE_COUNT);
         }
 
         public void event_onAddProfilesFromFile()

@@ -2,7 +2,7 @@ using System;
 
 namespace EVVOTIA.DataStructure {
     /// <summary>
-    /// MAX_PROFILE_COUNT is the same limit of 12 that ProfileManager writes as a literal.
+    /// Limits of the mouse: keys, macros per profile, steps per macro and profiles per mouse.
     /// </summary>
     public class HedgeHogConst
     {

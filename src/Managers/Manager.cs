@@ -562,7 +562,7 @@ namespace EVVOTIA.Managers
 
             foreach (var mp in _profiles)
             {
-                for (int ii = mp.profiles.Count - 1; ii >= 12; ii--)
+                for (int ii = mp.profiles.Count - 1; ii >= HedgeHogConst.MAX_PROFILE_COUNT; ii--)
                 {
                     mp.profiles.RemoveAt(ii);
                 }

@@ -536,8 +536,7 @@ namespace EVVOTIA.Managers
             if(mouse.profiles == null)
                 mouse.profiles = new List<ProfileData>();
 
-            // The limit of 12 here matches HedgeHogConst.MAX_PROFILE_COUNT.
-            int remainingCapacity = 12 - mouse.profiles.Count;
+            int remainingCapacity = HedgeHogConst.MAX_PROFILE_COUNT - mouse.profiles.Count;
             if(remainingCapacity <= 0)
             {
                 func_showProfileFileDialog("ERROR", "Error: You can't create more than 12 profiles.", "OK");
@@ -632,7 +631,7 @@ namespace EVVOTIA.Managers
             HashSet<string> usedNames = new HashSet<string>(System.StringComparer.OrdinalIgnoreCase);
             int replacedCount = 0;
             // Profiles beyond the 12th in the file are skipped.
-            for(int i = 0; i < fileProfiles.Count && replacedCount < 12; i++)
+            for(int i = 0; i < fileProfiles.Count && replacedCount < HedgeHogConst.MAX_PROFILE_COUNT; i++)
             {
                 ProfileData source = fileProfiles[i];
                 if(source == null)
@@ -681,7 +680,7 @@ namespace EVVOTIA.Managers
         /// </summary>
         public bool func_createNewProfileWithoutData(string profileName)
         {
-            if(_dropdown_profiles.options.Count >= 12)
+            if(_dropdown_profiles.options.Count >= HedgeHogConst.MAX_PROFILE_COUNT)
                 return false;
 
             if(string.IsNullOrEmpty(profileName))
@@ -695,7 +694,7 @@ namespace EVVOTIA.Managers
         {
             // The option is added before the profile data, so both stay in step. The new profile
             // gets no defaults and its sections may be null.
-            if(_profileCount >= 12)
+            if(_profileCount >= HedgeHogConst.MAX_PROFILE_COUNT)
             {
                 _txt_create_profile_error_message.text = "Error : You can't create more than 12 profiles.";
                 _txt_create_profile_error_message.gameObject.SetActive(true);
