@@ -42,7 +42,7 @@ namespace EVVOTIA
             // The shown number is the sibling position plus one, so it goes stale after reordering
             // until event_onChangeMacroEntryOrder runs.
             _txt_number.text = (transform.GetSiblingIndex() + 1).ToString();
-            _txt_macro_name.text = (name).ToString();
+            _txt_macro_name.text = name;
         }
 
         public void event_onChangeMacroName(string value)

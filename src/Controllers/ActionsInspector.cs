@@ -1223,7 +1223,6 @@ namespace EVVOTIA.Controllers
             }
 
             // macro
-            List<ST_MACRO_DATA> _macro_data_ls = ProfileManager._activeProfile._macro_data;
             List<TMP_Dropdown.OptionData> macro_option_ls = new List<TMP_Dropdown.OptionData>();
             _dropdown_macro.ClearOptions();
             // The id list is cleared and refilled in step with the options, so index i + 1 keeps
@@ -1233,7 +1232,7 @@ namespace EVVOTIA.Controllers
             {
                 text = "None"
             });
-            foreach (ST_MACRO_DATA macro_data in _macro_data_ls)
+            foreach (ST_MACRO_DATA macro_data in ProfileManager._activeProfile._macro_data)
             {
                 macro_option_ls.Add(new TMP_Dropdown.OptionData()
                 {

@@ -128,7 +128,7 @@ namespace EVVOTIA.Controllers
             // Setting the slider value can raise its change event, which runs the slider handler
             // and saves as well, so one edit may save twice.
             _slider_dpi0.value = v;
-            func_updateDpiTable(0, (uint)v);
+            func_updateDpiTable(0, v);
         }
         public void func_onDpi1InputChange()
         {
@@ -148,7 +148,7 @@ namespace EVVOTIA.Controllers
             }
 
             _slider_dpi1.value = v;
-            func_updateDpiTable(1, (uint)v);
+            func_updateDpiTable(1, v);
         }
         public void func_onDpi2InputChange()
         {
@@ -166,7 +166,7 @@ namespace EVVOTIA.Controllers
             }
 
             _slider_dpi2.value = v;
-            func_updateDpiTable(2, (uint)v);
+            func_updateDpiTable(2, v);
         }
         public void func_onDpi3InputChange()
         {
@@ -184,7 +184,7 @@ namespace EVVOTIA.Controllers
             }
 
             _slider_dpi3.value = v;
-            func_updateDpiTable(3, (uint)v);
+            func_updateDpiTable(3, v);
         }
         public void func_onDpi4InputChange()
         {
@@ -202,7 +202,7 @@ namespace EVVOTIA.Controllers
             }
 
             _slider_dpi4.value = v;
-            func_updateDpiTable(4, (uint)v);
+            func_updateDpiTable(4, v);
         }
         public void func_onDpi5InputChange()
         {
@@ -221,7 +221,7 @@ namespace EVVOTIA.Controllers
                 v = 100;
             }
             _slider_dpi5.value = v;
-            func_updateDpiTable(5, (uint)v);
+            func_updateDpiTable(5, v);
         }
 
 

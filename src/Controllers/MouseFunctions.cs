@@ -266,7 +266,7 @@ namespace EVVOTIA.Controllers {
             }
 
             
-            _slider_polling_rate.value = (float)rate;
+            _slider_polling_rate.value = rate;
             ProfileManager._activeProfile._control_data.polling_rate = (int)rate;
             Manager.instance.func_saveProfileToJsonFile();
         }
@@ -291,7 +291,7 @@ namespace EVVOTIA.Controllers {
                 rate = 100;
             }
             _input_polling_rate.text = rate.ToString();
-            _slider_polling_rate.value = (float)rate;
+            _slider_polling_rate.value = rate;
             Debug.Log("func_getMousePollingRate() "+rate);
         }
 
@@ -302,7 +302,7 @@ namespace EVVOTIA.Controllers {
             if(!_fixedKey || _activeLayout == UI_LAYOUT.LED|| _activeLayout == UI_LAYOUT.DPI || _selectedKey == HedgeHogKeyCode.None)return;
             // Mouse0 through Mouse6 are ignored, so mouse clicks are never stored as a keyboard
             // action.
-            if(key >= KeyCode.Mouse0 && key <KeyCode.Mouse0+7)return;
+            if(key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6)return;
 
             ST_KEY_DATA data = ProfileManager._activeProfile.GetKeyData(_selectedKey);
             if(data == null){

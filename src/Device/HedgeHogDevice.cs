@@ -41,9 +41,7 @@ namespace EVVOTIA.Device
         /// </summary>
         void Start()
         {
-            int tempi = 1013;
-
-            int res = testLib(tempi);
+            int res = testLib(1013);
 
             Debug.Log("test Library call: " + res.ToString());
         }

@@ -112,8 +112,7 @@ namespace EVVOTIA.Managers
             {
                 try
                 {
-                    string content = File.ReadAllText(filePath);
-                    _txt_softwareVersion.text = content;
+                    _txt_softwareVersion.text = File.ReadAllText(filePath);
                 }
                 catch (System.IO.IOException)
                 {
@@ -373,10 +372,9 @@ namespace EVVOTIA.Managers
             string filePath = Path.Combine(Application.streamingAssetsPath, "profile" + index.ToString() + ".cfg");
             string jsonPath = Path.Combine(Application.streamingAssetsPath, "profile.json");
 
-            int mouseIndex = _activeMouseIndex;
             string profileName = ProfileManager.instance.func_getProfileNameByIndex(index);
 
-            if (HedgeHogDevice.doPfg(jsonPath, mouseIndex, profileName, filePath) == 0)
+            if (HedgeHogDevice.doPfg(jsonPath, _activeMouseIndex, profileName, filePath) == 0)
             {
                 return true;
             }

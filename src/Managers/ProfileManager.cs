@@ -152,7 +152,7 @@ namespace EVVOTIA.Managers
             {
                 pd._led_data = new ST_LED_DATA
                 {
-                    led_color = 16777215u,
+                    led_color = 0xffffff,
                     profile = EN_LED_PROFILE.EN_LED_STATIC
                 };
             }
