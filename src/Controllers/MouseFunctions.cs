@@ -147,8 +147,8 @@ namespace EVVOTIA.Controllers {
             _previousButton = null;
         }
 
-        public void func_updateActiveHighLight(HighlightControl _new){
-            _activeHighlight = _new;
+        public void func_updateActiveHighLight(HighlightControl highlight){
+            _activeHighlight = highlight;
             func_filterMouseButtons(_filterActions);
             foreach(HedgeHogButton btn in _activeHighlight._buttons){
                 btn.func_updateActionType();

@@ -802,10 +802,10 @@ namespace EVVOTIA.Managers
                     return;
             }
 
-            var bindGroupName = key.ToString();
+            var keyName = key.ToString();
 
-            InputKey._activeInputField.text = bindGroupName;
-            InputKey._activeInputField.onEndEdit?.Invoke(bindGroupName);
+            InputKey._activeInputField.text = keyName;
+            InputKey._activeInputField.onEndEdit?.Invoke(keyName);
 
             InputKey._activeInputField.DeactivateInputField();
             InputKey._activeInputField = null;
