@@ -2,7 +2,7 @@ using System.Linq;
 using EVVOTIA.DataStructure;
 using Xunit;
 
-/// <summary>Jobs 9 to 11: select a mouse button, the inspector's actions, the filter.</summary>
+/// <summary>Select a mouse button, the inspector's actions, the filter.</summary>
 public class ButtonTests
 {
     static string Action(App app, HedgeHogKeyCode key)

@@ -2,7 +2,7 @@ using System.Linq;
 using EVVOTIA.DataStructure;
 using Xunit;
 
-/// <summary>Job 13: the macro editor.</summary>
+/// <summary>The macro editor.</summary>
 public class MacroTests
 {
     [Fact]

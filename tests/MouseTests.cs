@@ -5,7 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using Xunit;
 
-/// <summary>Job 7 and 8 on the mouse and firmware server stand-ins: sync and firmware update.</summary>
+/// <summary>Sync and firmware update, on the mouse and firmware server stand-ins.</summary>
 public class MouseTests
 {
     [Fact]

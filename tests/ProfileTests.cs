@@ -2,7 +2,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-/// <summary>Jobs 4 to 6: switch, create, rename, duplicate, delete, back up and import profiles.</summary>
+/// <summary>Switch, create, rename, duplicate, delete, back up and import profiles.</summary>
 public class ProfileTests
 {
     internal static string[] Create(string name)

@@ -4,7 +4,7 @@ using System.Linq;
 using EVVOTIA.DataStructure;
 using Xunit;
 
-/// <summary>Jobs 12, 14 and 15: DPI, motion, polling, LED and colour; key-binding fields and test mode; the log and the UI helpers.</summary>
+/// <summary>DPI, motion, polling, LED and colour; key-binding fields and test mode; the log and the UI helpers.</summary>
 public class ScreenTests
 {
     [Fact]

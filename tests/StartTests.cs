@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-/// <summary>Jobs 1 to 3: start, hot-plug, mouse tabs.</summary>
+/// <summary>Start, hot-plug, mouse tabs.</summary>
 public class StartTests
 {
     [Fact]
