@@ -32,8 +32,7 @@ namespace EVVOTIA.UI
         public void func_changeFirstSprite(Sprite sp)
         {
             _sprites[0] = sp;
-            // The sprite shows at once only for type 0, yet event_onChangeMouse also uses index 0
-            // for other types, so a later refresh can differ.
+            // Shown at once for type 0, the only type that uses index 0.
             if (Manager.activeMouseProfile.type == 0)
             {
                 _image.sprite = sp;
